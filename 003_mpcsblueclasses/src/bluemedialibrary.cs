@@ -1,0 +1,137 @@
+using System.Windows;
+using System.Windows.Browser;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using System.Windows.Media;
+using eldevia.silverlight.controls;
+using eldevia.silverlight.controls.classes;
+
+namespace mpcsblue.classes
+{
+    /// <summary>
+    /// Media library panel for the blue skin; it wraps the given catalog and gallery controls in
+    /// the skin's "Library" canvas.
+    /// </summary>
+    public class bluemedialibrary : MediaLibrary
+    {
+        private bluegallery m_gallery;
+        private bluecatalog m_catalog;
+        private Canvas m_library;
+        private Storyboard m_fadeIn;
+        private Storyboard m_fadeOut;
+        private ImageSource m_catalogImage;
+
+        public bluemedialibrary(bluecatalog curCat, bluegallery curGal, MediaPlayerCS Player, string SkinPath)
+            :base(Player,SkinPath)
+        {
+            CatalogControl = curCat;
+            GalleryControl = curGal;
+
+            // Must run before the children are added, because Library is null until it is looked
+            // up here; a skin without a "Library" canvas makes the next line throw.
+            GetXamlElements();
+          
+            Library.Children.Add(CatalogControl);
+            Library.Children.Add(GalleryControl);
+          
+            // Clearing drops everything else the skin's main canvas held, so only the Library
+            // canvas (with catalog and gallery inside) stays on screen.
+            MainCanvas.Children.Clear();
+            MainCanvas.Children.Add(Library);
+
+            this.MouseEnter += new System.Windows.Input.MouseEventHandler(DemoMediaLibrary_MouseEnter);
+            this.MouseLeave += new System.Windows.Input.MouseEventHandler(DemoMediaLibrary_MouseLeave);
+        }
+
+        public override void BuildCatalog()
+        {
+
+ 	    }
+
+        /// <summary>
+        /// Each lookup uses "as", so a missing or differently typed element leaves its property
+        /// null rather than throwing.
+        /// </summary>
+        public override void GetXamlElements()
+        {
+            Library = MainCanvas.FindName("Library") as Canvas;
+            FadeIn = MainCanvas.FindName("FadeIn") as Storyboard;
+            FadeOut = MainCanvas.FindName("FadeOut") as Storyboard;
+        }
+
+        public override void Show()
+        {
+        }
+
+        public override void Hide()
+        {
+            
+        }
+
+        public override void HideCatalog()
+        {
+           
+        }
+
+        public override void HideGallery()
+        {
+            
+        }
+
+        public override void ShowCatalog()
+        {
+            
+        }
+
+        public override void ShowGallery()
+        {
+            
+        }
+
+        public bluegallery GalleryControl
+        {
+            get { return m_gallery; }
+            set { m_gallery = value; }
+        }
+
+        public bluecatalog CatalogControl
+        {
+            get { return m_catalog; }
+            set { m_catalog = value; }
+        }
+
+        public Canvas Library
+        {
+            get { return m_library; }
+            set { m_library = value; }
+        }
+
+        public Storyboard FadeIn
+        {
+            get { return m_fadeIn; }
+            set { m_fadeIn = value; }
+        }
+
+        public Storyboard FadeOut 
+        {
+            get { return m_fadeOut; }
+            set { m_fadeOut = value; }
+        }
+
+        private ImageSource CatalogImage 
+        {
+            get { return m_catalogImage; }
+            set { m_catalogImage = value; }
+        }
+
+        #region Events
+        void DemoMediaLibrary_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+        }
+
+        void DemoMediaLibrary_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+        }
+    #endregion
+    }
+}
