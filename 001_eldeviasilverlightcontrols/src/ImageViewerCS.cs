@@ -299,7 +299,10 @@ namespace eldevia.silverlight.controls
         /// </summary>
         public ImageViewerCS()
         {
-            SkinSource = MediaPlayerSkin.MediaplayerCS;
+            SkinSource = global::MediaPlayerSkin.MediaplayerCS;
+            InitializeAnimationElements();
+            InitializeVisualElements();
+            WireUp();
            
         }
 
@@ -1546,10 +1549,10 @@ namespace eldevia.silverlight.controls
                     SkinPathName = skinSource.ToLower();
                     break;
                 default:
-                    // Every skin other than a user-defined local one skips the first 46 characters
+                    // Every skin other than a user-defined local one skips the first 45 characters
                     // of skinSource and matches the rest case-sensitively. A source shorter than
-                    // 46 characters makes Substring throw ArgumentOutOfRangeException.
-                    SkinPathName = skinSource.Substring(46);
+                    // 45 characters makes Substring throw ArgumentOutOfRangeException.
+                    SkinPathName = skinSource.Substring(45);
                     break;
             }
 

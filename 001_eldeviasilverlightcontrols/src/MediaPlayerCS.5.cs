@@ -413,6 +413,7 @@ namespace eldevia.silverlight.controls
                                 {
                                     firstMediaURI = (mediaClip.VideoUri).ToString();
                                 }
+                                mediaClip.GetImageFromVideo();
                             }
                         }
 
@@ -436,6 +437,7 @@ namespace eldevia.silverlight.controls
                             HtmlPage.Window.Alert("There is a problem with your catalog config file catalog items.\rPlease refer to the documentation for proper catalog setup.\r" + e.Message);
                             return;
                         }
+                        if (firstMediaURI != string.Empty) catalogItem.GetImageFromVideo(firstMediaURI);
 
                         // Only the first catalog placed in the container builds its gallery
                         // straight away. catalogNumber counts only items actually added.

@@ -109,8 +109,8 @@ namespace eldevia.silverlight.controls
 
         Canvas SSGraph;
         Canvas SSGraphButton, GalleryButton, CatalogButton;
-        Gallery Gallery;
-        Catalog Catalog;
+        public Canvas Gallery;
+        Canvas Catalog;
         bool GalleryOpen;
         TextBlock NowPlaying;
         TextBlock SSGraphIcon;
@@ -304,6 +304,66 @@ namespace eldevia.silverlight.controls
 
         Storyboard NTHover3;
         Storyboard NTDim;
+
+        Storyboard PlayerControls_Leave, PlayPauseButton_Enter, PlayPauseButton_Leave, PlayPauseButton_Down,
+                   PlayPauseButton_Up, PlaySymbol_Show, PlaySymbol_Hide, PauseSymbol_Show, PauseSymbol_Hide,
+                   StopButton_Enter, StopButton_Leave, StopButton_Down, StopButton_Up, MuteButton_Enter,
+                   MuteButton_Leave, MuteButton_Down, MuteButton_Up, MuteOff_Show, MuteOff_Hide, MuteOn_Show,
+                   MuteOn_Hide, FullScreenButton_Enter, FullScreenButton_Leave, FullScreenButton_Down,
+                   FullScreenButton_Up, PreviousButton_Enter, PreviousButton_Leave, PreviousButton_Down,
+                   PreviousButton_Up, NextButton_Enter, NextButton_Leave, NextButton_Down, NextButton_Up,
+                   VolumeUpButton_Enter, VolumeUpButton_Leave, VolumeDownButton_Enter, VolumeDownButton_Leave,
+                   VolumeUpButton_Up, VolumeUpButton_Down, VolumeDownButton_Up, VolumeDownButton_Down, VolumeThumb_Up,
+                   VolumeThumb_Down, CatalogButton_Enter, CatalogButton_Leave, CatalogButton_Up, CatalogButton_Down,
+                   CatalogUpButton_Up, CatalogUpButton_Down, CatalogDownButton_Up, CatalogDownButton_Down,
+                   CatalogUpButton_Enter, CatalogUpButton_Leave, CatalogDownButton_Enter, CatalogDownButton_Leave,
+                   GalleryButton_Enter, GalleryButton_Leave, GalleryButton_Up, GalleryButton_Down, GalleryLeft_Enter,
+                   GalleryLeft_Leave, GalleryRight_Enter, GalleryRight_Leave, GalleryLeft_Up, GalleryLeft_Down,
+                   GalleryRight_Up, GalleryRight_Down, TimeThumb_Up, TimeThumb_Down, BufferingArea_Buffer, MenuFade_In,
+                   MenuFade_Out, NewCatMouse_Enter, NewCatMouse_Leave, NewItemMouse_Enter, NewItemMouse_Leave,
+                   AttachMouse_Enter, AttachMouse_Leave, EmbedMouse_Enter, EmbedMouse_Leave, RecordMouse_Enter,
+                   RecordMouse_Leave, SocialMouse_Enter, SocialMouse_Leave, HDMouse_Enter, HDMouse_Leave,
+                   NewMedia_Enter, NewMedia_Leave, NewCatalog_Enter, NewCatalog_Leave, Attach_Enter, Attach_Leave,
+                   EmbedArea_Enter, EmbedArea_Leave, RecordArea_Enter, RecordArea_Leave, SocialArea_Enter,
+                   SocialArea_Leave, HDArea_Enter, HDArea_Leave, NotLoggedIn_Show, CopyLinkMouse_Enter,
+                   CopyLinkMouse_Leave, CopyEMBMouse_Enter, CopyEMBMouse_Leave, CopyLink_MouseUp, CopyLink_MouseDown,
+                   CopyEMB_MouseUp, CopyEMB_MouseDown, CaptureStart_Enter, CaptureClose_Enter, ExpandPlayer,
+                   ShrinkPlayer, PlayButtonCenterEnter, PlayButtonCenterLeave;
+        ScaleTransform SkinScale;
+        SmoothStreamingMediaElement SSME;
+        MediaElement StandardME;
+        VideoBrush MainBrush, CaptureBrush;
+        Border CaptureBorder;
+        TextBlock txtPoweredBy, TrialText, DownloadProgressText, CurrentTimeText, TotalTimeText, BufferingText,
+                  CaptionTextBlock, CatLoading, NotLoggedIn, PixelText;
+        Canvas PlayButtonCenter, ExpandButton, MediaLibraryContainer, PlayerControls, MuteButton, StopButton,
+               FullScreenButton, NextButton, PreviousButton, PlayPauseButton, Buffering, BufferingArea, CaptionArea,
+               TimeSlider, TimeThumb, TimeLine, TimeBalloon, VolumeSlider, VolumeThumb, VolumeDownButton,
+               VolumeUpButton, CatalogItemContainer, CatalogUpButton, CatalogDownButton, SkinViewer, CopyEMBButton,
+               CopyLinkButton, SSGraphContainer, CaptureStart;
+        Image PlaceholderImage;
+        Rectangle DownloadProgressSlider, TimeSlider_Highlight;
+        Path GalleryLeft, GalleryRight;
+        TextBox NewGalleryItemTitle, GalleryItemThumbNail, GalleryItemPlaceHolder, GalleryItemClipURL,
+                GalleryItemDescription, NewCatalogTitle, CatalogThumbNail, CatalogDescription, URLText, EMBText;
+        ComboBox GalleryItemCatalog;
+        Button GetGalleryThumbNail, GetGalleryPlaceHolder, GetGalleryItemClipURL, UploadGallery, GetCatalogThumbnail,
+               SaveCatalog, AttachMedia;
+        RadioButton OptionBlueSkin, OptionLarge, OptionMedium, OptionSmall, OptionStandardSkin;
+        HyperlinkButton btnEmail, btnFaceBook, btnMySpace, btnTwitter;
+        public Storyboard PlayerControls_Enter;
+        internal ImageBrush PlaceHolder;
+        public Canvas GalleryItemContainer;
+        public TextBlock TextTimeBalloon;
+
+        Canvas MainCanvas;
+        string ControlXaml;
+        string UserDefinedSkin;
+        double ScaleXFactor, ScaleYFactor, BeforeFullScreenWidth, BeforeFullScreenHeight, DownloadSliderWidth,
+               TimeSliderWidth, TimeThumbLeft, TimeThumbMaxLeft, TimeSlider_HighlightWidth, VolumeThumbLeft, VolumeThumbMaxLeft;
+        bool CanFullScreen, LoadDefault, isSharePoint, PlayerExpanded, HasCustomLibrary;
+        bool isTrial = true;
+        MediaLibrary CustomLibrary;
         #endregion
 	}
 }

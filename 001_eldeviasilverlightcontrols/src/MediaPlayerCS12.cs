@@ -135,7 +135,7 @@ namespace eldevia.silverlight.controls
                 Children.Add(skinerrortextblk);
 
                 string skinexceptiontext = "<TextBlock xmlns='http://schemas.microsoft.com/client/2007' xmlns:x='http://schemas.microsoft.com/winfx/2006/xaml' ";
-                skinexceptiontext += "Canvas.Left='10' Canvas.Top='60' Foreground='Black' FontSize='12' width='300' height='100' TextWrapping='Wrap' ";
+                skinexceptiontext += "Canvas.Left='10' Canvas.Top='60' Foreground='Black' FontSize='12' Width='300' Height='100' TextWrapping='Wrap' ";
                 skinexceptiontext += "FontWeight='Bold' FontFamily='Arial' FontStyle='Italic'/>";
 
                 TextBlock skinexceptiontextblk = XamlReader.Load(skinexceptiontext) as TextBlock;

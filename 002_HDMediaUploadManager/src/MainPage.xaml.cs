@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Windows.Browser;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -66,6 +67,7 @@ namespace HD_Media_Upload_Manager
         string CurrentFileName = string.Empty;
         string CurrentFileDisplayName = string.Empty;
         string NewDisplayName = string.Empty;
+        string EditCatalogName = string.Empty;
         string DisplayOrder = string.Empty;
         public string path;
         public string CurrentVideoFileUploading;
@@ -185,7 +187,7 @@ namespace HD_Media_Upload_Manager
             this.lstCatalogs.SelectionMode = SelectionMode.Single;
             this.lstCatalogs.SelectionChanged += new SelectionChangedEventHandler(lstCatalogs_SelectionChanged);
 
-            Server = new Uri(ApplicationContext.Current.Url).Host;
+            Server = new Uri(ApplicationContext.Current.Url).Authority;
 
             if (ApplicationContext.Current.Url.Contains("http://"))
                 this.Server = "http://" + this.Server;
@@ -1864,6 +1866,7 @@ namespace HD_Media_Upload_Manager
                 else
                 {
                     CreateCatalog = true;
+                    CreateNewLibrary = false;
                     SetAllFileBaseProperties = true;
                     GetVideoContentTypeID();
                 }
@@ -2385,7 +2388,7 @@ namespace HD_Media_Upload_Manager
                 int count = 0;
                 foreach (ListItem listItem in ListItems)
                 {
-                    if (listItem.DisplayName == this.lstGallery.SelectedItem.ToString())
+                    if (Convert.ToString(listItem["Title"]) == this.lstGallery.SelectedItem.ToString())
                     {
                         // Recycle moves the item to the site recycle bin rather than deleting it
                         // for good. Only the first match is recycled, because of the break.
@@ -2416,6 +2419,89 @@ namespace HD_Media_Upload_Manager
                 clientContext.Load(ListItems);
                 clientContext.ExecuteQueryAsync(OnSetNameSucceeded, AsyncError);
             });
+        }
+
+        /// <summary>
+        /// Queries the catalog folders of a library, or the items of one catalog, into ListItems
+        /// with the fields the callback reads.
+        /// </summary>
+        private void GetListItems(string libraryName, string catalogName, ClientRequestSucceededEventHandler succeeded, ClientRequestFailedEventHandler failed, Expression<Func<ListItemCollection, object>> retrieval)
+        {
+            try
+            {
+                CamlQuery camlQuery = new CamlQuery();
+                camlQuery.FolderServerRelativeUrl = ServerRelativePath + "/" + libraryName;
+                if (catalogName == null)
+                    camlQuery.ViewXml = "<View><Query><Where><Eq><FieldRef Name=\"FSObjType\" /><Value Type=\"Integer\">1</Value></Eq></Where></Query></View>";
+                else
+                {
+                    camlQuery.FolderServerRelativeUrl = camlQuery.FolderServerRelativeUrl + "/" + catalogName;
+                    camlQuery.ViewXml = "<View />";
+                }
+                ListItems = clientContext.Web.Lists.GetByTitle(libraryName).GetItems(camlQuery);
+                clientContext.Load(ListItems, retrieval);
+                clientContext.ExecuteQueryAsync(succeeded, failed);
+            }
+            catch (Exception ex)
+            {
+                ShowWarning("Get List Items:  " + ex.Message);
+            }
+        }
+
+        private void SearchFolder(string libraryName, string catalogName)
+        {
+            GetListItems(libraryName, null, OnSearchFolderSucceeded, AsyncError, items => items.Include(i => i.DisplayName));
+        }
+
+        private void SetFileProperties()
+        {
+            GetListItems(LibraryName, CatalogName, OnSetPropertiesSucceeded, AsyncUploadError, items => items.Include(i => i.DisplayName));
+        }
+
+        private void SetAllFileProperties()
+        {
+            GetListItems(LibraryName, CatalogName, OnSetAllPropertiesSucceeded, AsyncError, items => items.Include(i => i.DisplayName, i => i.FileSystemObjectType));
+        }
+
+        private void GetCatalogsForEditing(string libraryName)
+        {
+            GetListItems(libraryName, null, OnGetLibraryCatalogsSucceeded, AsyncError, items => items.Include(i => i.DisplayName, i => i["Display_x0020_Order"]));
+        }
+
+        private void GetClipsForEditing(string libraryName, string catalogName)
+        {
+            EditCatalogName = catalogName;
+            GetListItems(libraryName, catalogName, OnGetLibraryCatalogsClipsSucceeded, AsyncError, items => items.Include(i => i.DisplayName, i => i["FileRef"], i => i["Display_x0020_Order"], i => i["Title"]));
+        }
+
+        private void SetFolderDisplayOrder()
+        {
+            GetListItems(LibraryName, null, OnSetFolderDisplayOrderSucceeded, AsyncError, items => items.Include(i => i.DisplayName));
+        }
+
+        private void SetFileDisplayOrder()
+        {
+            GetListItems(LibraryName, EditCatalogName, OnSetFileDisplayOrderSucceeded, AsyncError, items => items.Include(i => i["Title"]));
+        }
+
+        private void SetFolderDisplayName()
+        {
+            GetListItems(LibraryName, null, OnSetFolderDisplayNameSucceeded, AsyncError, items => items.Include(i => i.DisplayName));
+        }
+
+        private void SetFileDisplayName()
+        {
+            GetListItems(LibraryName, EditCatalogName, OnSetFileDisplayNameSucceeded, AsyncError, items => items.Include(i => i["Title"]));
+        }
+
+        private void DeleteFolder()
+        {
+            GetListItems(LibraryName, null, OnSetDeleteFolderSucceeded, AsyncError, items => items.Include(i => i.DisplayName));
+        }
+
+        private void DeleteFile()
+        {
+            GetListItems(LibraryName, EditCatalogName, OnSetDeleteFileSucceeded, AsyncError, items => items.Include(i => i["Title"]));
         }
         #endregion
         /// <summary>

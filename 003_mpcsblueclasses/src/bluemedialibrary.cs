@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Browser;
 using System.Windows.Controls;
@@ -5,6 +6,9 @@ using System.Windows.Media.Animation;
 using System.Windows.Media;
 using eldevia.silverlight.controls;
 using eldevia.silverlight.controls.classes;
+using eldevia.silverlight.controls.controls;
+using System.Windows.Media.Imaging;
+using System.Xml.Linq;
 
 namespace mpcsblue.classes
 {
@@ -47,6 +51,52 @@ namespace mpcsblue.classes
         {
 
  	    }
+
+        /// <summary>
+        /// Builds a bluecatalogitem per Catalog of the player's catalog XML, its gallery items
+        /// playing in Player, in two columns as the player's own catalog.
+        /// </summary>
+        public override void BuildCatalog(XDocument CatalogXML)
+        {
+            bool toggle = true;
+            double catalogItemTop = 8;
+
+            CatalogControl.CatalogItemContainer.Children.Clear();
+
+            foreach (XElement item in CatalogXML.Elements("Catalogs").Elements("Catalog"))
+            {
+                Canvas[] myClips = new Canvas[0];
+                foreach (XElement clip in item.Elements("Clips").Elements("Clip"))
+                {
+                    GalleryItemControl mediaClip = new GalleryItemControl(Player);
+                    if (clip.Attribute("id") != null) mediaClip.VideoID = clip.Attribute("id").Value;
+                    ((TextBlock)mediaClip.FindName("Caption")).Text = clip.Element("Caption").Value;
+                    mediaClip.VideoUri = clip.Element("Uri").Value;
+                    mediaClip.PlaceHolder = clip.Element("PlaceHolder").Value;
+                    mediaClip.CaptionText = clip.Element("PlayerCaption").Value;
+                    if (clip.Element("Thumb").Value != string.Empty)
+                        ((Image)mediaClip.FindName("ClipImage")).Source = new BitmapImage(new Uri(clip.Element("Thumb").Value, UriKind.RelativeOrAbsolute));
+                    mediaClip.isStream = clip.Element("MediaType") == null || clip.Element("MediaType").Value != "HTTP";
+                    mediaClip.isClosedCaption = clip.Element("ClosedCaption") != null && clip.Element("ClosedCaption").Value == "TRUE";
+                    mediaClip.PauseWhenSeeking = clip.Element("PauseWhenSeeking") != null && clip.Element("PauseWhenSeeking").Value == "TRUE";
+                    Array.Resize(ref myClips, myClips.Length + 1);
+                    myClips[myClips.Length - 1] = mediaClip;
+                }
+
+                bluecatalogitem catalogItem = new bluecatalogitem(GalleryControl, myClips, "mpcsblue;component/skins/bluecatalogitem.xaml");
+                catalogItem.CatalogItemCaption.Text = item.Element("Caption").Value;
+                catalogItem.CatalogItemText.Text = item.Element("Text").Value;
+                if (item.Element("Thumb").Value != string.Empty)
+                    catalogItem.CatalogItemImage.Source = new BitmapImage(new Uri(item.Element("Thumb").Value, UriKind.RelativeOrAbsolute));
+
+                if (CatalogControl.CatalogItemContainer.Children.Count == 0) catalogItem.BuildGallery();
+                CatalogControl.CatalogItemContainer.Children.Add(catalogItem);
+                Canvas.SetLeft(catalogItem, toggle ? 10 : 375);
+                Canvas.SetTop(catalogItem, catalogItemTop);
+                if (!toggle) catalogItemTop = catalogItemTop + 118;
+                toggle = !toggle;
+            }
+        }
 
         /// <summary>
         /// Each lookup uses "as", so a missing or differently typed element leaves its property

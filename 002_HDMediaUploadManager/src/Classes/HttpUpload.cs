@@ -162,8 +162,9 @@ namespace HD_Media_Upload_Manager.Classes
                         Sender.UploadThumbs();
                 });
             }
-            // This runs after every catch as well, so a failed file also gets "Response Complete"
-            // and SetProperties is called.
+            // Only a file the server took gets "Response Complete" and its properties; the catches
+            // above already moved a failed one on.
+            if (response != null)
             Sender.Dispatcher.BeginInvoke(() =>
             {
                    Sender.ShowProgress.SetIndicatorMessage(FileName , "Response Complete");
