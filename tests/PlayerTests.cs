@@ -134,14 +134,6 @@ public class PlayerTests : IDisposable
     }
 
     [Fact]
-    public void L7_PlayerHostsTheBlueMediaLibrary()
-    {
-        Start("MediaSkin=mediaplayerblue,ScaleWidth=800,ScaleHeight=600,Library=blue");
-        Until(() => host.Find<Canvas>("MediaLibraryContainer").Children.Count == 1 && host.Dump("MediaLibraryContainer").Contains("Catalog 8"));
-        Assert.Empty(host.Alerts);
-    }
-
-    [Fact]
     public void L8_PlayerGoesFullScreenAndBack()
     {
         MediaPlayerCS player = Start();

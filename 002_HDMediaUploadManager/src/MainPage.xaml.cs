@@ -627,6 +627,7 @@ namespace HD_Media_Upload_Manager
            if (this.EditArea.Visibility == Visibility.Visible)
                return;
 
+           CreateOnlyStructure = false;
            CreateLibraryCatalog( );
 
        }
@@ -1254,7 +1255,7 @@ namespace HD_Media_Upload_Manager
                                httpUpload.UploadHTTP(Domain, LibraryName, CatalogName, filename, data);   //sends the properties and content type as well as the file. 
                            }
                        }
-                       else
+                       else if (c.ClipViewName.Equals(filename))
                        {
                            if (ShowProgress != null)
                            {
@@ -1312,6 +1313,8 @@ namespace HD_Media_Upload_Manager
        {
            try
            {
+               // A failed last video leaves clientContext null, so the thumbnails get a fresh one.
+               clientContext = new ClientContext(Domain);
                searchpathimages = Path.Combine(path, "*.jpg");
                ImageUploadList = store.GetFileNames(searchpathimages);
                ImageUploadListIndex = 0;
@@ -1568,6 +1571,7 @@ namespace HD_Media_Upload_Manager
                    {
                        ShowProgress.SetMessage("Uploading completed.");
                        ShowProgress.TurnOffSpinner2(isSharePointOnline);
+                       ShowProgress.ShowClose();
                    }
            });
        }

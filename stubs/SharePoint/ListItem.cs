@@ -188,7 +188,7 @@ namespace Microsoft.SharePoint.Client
                 foreach (var change in changed)
                 {
                     entry.Elements("Field").Where(f => (string)f.Attribute("Name") == change.Key).Remove();
-                    if (change.Value != null)
+                    if (!string.IsNullOrEmpty(change.Value?.ToString()))
                         entry.Add(new XElement("Field", new XAttribute("Name", change.Key), change.Value.ToString()));
                 }
             });

@@ -225,6 +225,7 @@ namespace System.Windows.Controls
 
     public static class ToolTipService
     {
+        public static object GetToolTip(DependencyObject element) { return element.GetAttached("ToolTipService.ToolTip", null); }
         public static void SetToolTip(DependencyObject element, object value) { element.SetAttached("ToolTipService.ToolTip", value); }
     }
 

@@ -60,7 +60,7 @@ namespace Microsoft.Web.Media.SmoothStreaming
 
         public Uri Source
         {
-            get { return source; }
+            get { return source ?? smoothStreamingSource; }
             set
             {
                 int gen = Reset();

@@ -248,7 +248,7 @@ namespace Silverlight.Hosting
             ToggleButton t = el as ToggleButton;
             if (t != null) sb.Append(t.IsChecked == true ? " [x]" : " [ ]");
             ItemsControl items = el as ItemsControl;
-            if (items != null && items.Items.Count > 0) sb.Append(" {").Append(string.Join(", ", items.Items.Where(i => !(i is UIElement)))).Append('}');
+            if (items != null && items.Items.Any(i => !(i is UIElement))) sb.Append(" {").Append(string.Join(", ", items.Items.Where(i => !(i is UIElement)))).Append('}');
             sb.Append('\n');
             foreach (FrameworkElement kid in el.Kids.OfType<FrameworkElement>()) Dump(kid, depth + 1, sb);
         }
