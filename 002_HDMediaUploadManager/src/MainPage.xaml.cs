@@ -627,7 +627,6 @@ namespace HD_Media_Upload_Manager
            if (this.EditArea.Visibility == Visibility.Visible)
                return;
 
-           CreateOnlyStructure = false;
            CreateLibraryCatalog( );
 
        }

@@ -243,6 +243,12 @@ namespace Silverlight.Hosting
             sb.Append(' ', depth * 2).Append(el.GetType().Name);
             if (!string.IsNullOrEmpty(el.Name)) sb.Append(" ").Append(el.Name);
             if (el.Visibility == Visibility.Collapsed) sb.Append(" [collapsed]");
+            if (el.Opacity == 0) sb.Append(" [transparent]");
+            if (Canvas.GetLeft(el) != 0 || Canvas.GetTop(el) != 0) sb.Append(" @").Append(Math.Round(Canvas.GetLeft(el))).Append(',').Append(Math.Round(Canvas.GetTop(el)));
+            System.Windows.Media.ScaleTransform scale = el.RenderTransform as System.Windows.Media.ScaleTransform;
+            if (scale != null && (scale.ScaleX != 1 || scale.ScaleY != 1)) sb.Append(" scale ").Append(Math.Round(scale.ScaleX, 3)).Append(',').Append(Math.Round(scale.ScaleY, 3));
+            System.Windows.Media.Imaging.BitmapImage picture = el is Image ? ((Image)el).Source as System.Windows.Media.Imaging.BitmapImage : null;
+            if (picture != null && picture.UriSource != null) sb.Append(" <").Append(picture.UriSource).Append('>');
             string text = el is TextBlock ? ((TextBlock)el).Text : el is TextBox ? ((TextBox)el).Text : el is ContentControl ? ((ContentControl)el).Content as string : null;
             if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
             ToggleButton t = el as ToggleButton;
