@@ -139,6 +139,7 @@ public class UploadManagerTests : IDisposable
         Assert.Equal("/sites/media", Page.ServerRelativePath);
         host.Run(TimeSpan.FromSeconds(3));
         Assert.Empty(host.OpenWindows);
+        Assert.DoesNotContain(host.Scripts, s => s.Contains("Unhandled Error"));
         Assert.Equal(Visibility.Visible, host.Find("LayoutRoot").Visibility);
     }
 

@@ -83,7 +83,12 @@ namespace HD_Media_Upload_Manager.SCServices {
         private System.Threading.SendOrPostCallback onCheckLicenseCompletedDelegate;
         
         public IhdmclicenseClient() : 
-                base(new System.ServiceModel.BasicHttpBinding(), new System.ServiceModel.EndpointAddress("http://127.0.0.1:9/hdmclicense.svc")) {
+                base(new System.ServiceModel.BasicHttpBinding(), new System.ServiceModel.EndpointAddress(ConfiguredAddress())) {
+        }
+        
+        private static string ConfiguredAddress() {
+            System.Windows.Resources.StreamResourceInfo config = System.Windows.Application.GetResourceStream(new System.Uri("ServiceReferences.ClientConfig", System.UriKind.Relative));
+            return System.Linq.Enumerable.First(System.Xml.Linq.XDocument.Load(config.Stream).Descendants("endpoint")).Attribute("address").Value;
         }
         
         public event System.EventHandler<CheckLicenseCompletedEventArgs> CheckLicenseCompleted;
