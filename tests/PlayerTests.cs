@@ -60,6 +60,9 @@ public class PlayerTests : IDisposable
         Until(() => host.Dump().Contains("sea green user skin"));
         Assert.True(Shown("PlayPauseButton"));
         Assert.Equal(1, Scale(player).ScaleX, 3);
+        player = Start("MediaSkin=data/player/expression.xaml,ScaleWidth=400,ScaleHeight=300", folder: AppContext.BaseDirectory);
+        Until(() => player.Children.Count == 1);
+        Assert.Equal(new[] { 0.5, 0.498 }, new[] { Math.Round(Scale(player).ScaleX, 3), Math.Round(Scale(player).ScaleY, 3) });
     }
 
     [Fact]
@@ -228,6 +231,8 @@ public class PlayerTests : IDisposable
     {
         Start("MediaSkin=mediaplayercs,ScaleHeight=600");
         Assert.StartsWith("ScaleWidth or ScaleHeight is not set in the Object Tag! : ", host.Alerts.Single());
+        Start("MediaSkin=,ScaleWidth=800,ScaleHeight=600");
+        Assert.Equal("MediaSkin is not set in the Object Tag!", host.Alerts.Single());
         Start(Skin + ",AutoPlay=yes,isClosedCaption=no");
         Assert.Equal(new[] { "AutoPlay", "isClosedCaption" }, host.Alerts.Select(a => a.Split(' ')[0]));
         Assert.All(host.Alerts, a => Assert.Contains("is not set correctly in the Object Tag! It must be 'true' or 'false': ", a));

@@ -456,14 +456,15 @@ namespace eldevia.silverlight.controls
                 Pause();
             }
             if (ImageFade_Out != null) { ImageFade_Out.Begin(); }
-            // The slide shown is Slides[CurrentSlide] itself, after which the index steps down. At
-            // 0 or below it first wraps to the last slide: with 3 slides, 0 shows slide 2 and
-            // leaves 1.
-            if (CurrentSlide <= 0) { CurrentSlide = SlideCount - 1; }
+            // CurrentSlide is the slide after the one on screen (0 while the first is). The slide
+            // before the one on screen is shown, the first wrapping to the last, and the index is
+            // left after it for Next and the timer: with 3 slides, 2 shows slide 0 and leaves 1.
+            if (CurrentSlide <= 1) { CurrentSlide = SlideCount + 1; }
+            CurrentSlide = CurrentSlide - 2;
             if (PlaceHolder != null) { PlaceHolderSource = Slides[CurrentSlide].PlaceHolder; }
             if (CaptionText != null) { CaptionText = Slides[CurrentSlide].CaptionText; }
             if (ImageFade_In != null) { ImageFade_In.Begin(); }
-            CurrentSlide = CurrentSlide - 1;
+            CurrentSlide = CurrentSlide + 1;
 
 
             

@@ -132,7 +132,7 @@ namespace eldevia.silverlight.controls
                 LoadDefault = true;
                 MediaParams = Application.Current.Host.InitParams;
                 ProcessParameters(true);
-                if (UserDefinedSkin == null)
+                if (UserDefinedSkin == null && MainCanvas != null)
                 {
                     InitializeAnimationElements();
                     InitializeVisualElements();

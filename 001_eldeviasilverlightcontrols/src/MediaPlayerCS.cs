@@ -359,7 +359,7 @@ namespace eldevia.silverlight.controls
         Canvas MainCanvas;
         string ControlXaml;
         string UserDefinedSkin;
-        double ScaleXFactor, ScaleYFactor, BeforeFullScreenWidth, BeforeFullScreenHeight, DownloadSliderWidth,
+        double ScaleXFactor = 0.00125, ScaleYFactor = 0.00166, BeforeFullScreenWidth, BeforeFullScreenHeight, DownloadSliderWidth,
                TimeSliderWidth, TimeThumbLeft, TimeThumbMaxLeft, TimeSlider_HighlightWidth, VolumeThumbLeft, VolumeThumbMaxLeft;
         bool CanFullScreen, LoadDefault, isSharePoint, PlayerExpanded, HasCustomLibrary;
         bool isTrial = true;
