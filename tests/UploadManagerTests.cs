@@ -23,11 +23,13 @@ public class UploadManagerTests : IDisposable
     readonly string siteDir, site;
     readonly Server server;
     readonly AppHost host;
+    readonly string userData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
 
     public UploadManagerTests()
     {
         siteDir = Path.Combine(root, "site");
         Directory.CreateDirectory(siteDir);
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", root);
         Environment.SetEnvironmentVariable("SHAREPOINT_ROOT", siteDir);
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -44,6 +46,7 @@ public class UploadManagerTests : IDisposable
         host.Stop();
         server.Stop();
         Environment.SetEnvironmentVariable("SHAREPOINT_ROOT", null);
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", userData);
         try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
@@ -99,6 +102,13 @@ public class UploadManagerTests : IDisposable
         host.Click("OKButton");
         if (!createOnly) return;
         UntilMessage("Finished!");
+        host.Click("OKButton");
+    }
+
+    void AddStorage(int megabytes)
+    {
+        host.Click("txtUpdateStorage");
+        host.Type("edtSize", megabytes.ToString());
         host.Click("OKButton");
     }
 
@@ -180,12 +190,16 @@ public class UploadManagerTests : IDisposable
         Assert.Equal(new[] { "a.mp4", "b.wmv" }, host.Find<StackPanel>("ClipStack").Children.Cast<ClipView>().Select(c => c.ClipViewName).OrderBy(n => n));
         Assert.True(Page.store.FileExists("Videos/Holidays/a.mp4"));
         Assert.False(Page.store.FileExists("Videos/Holidays/big.mp4"));
+        host.ChooseFiles(Media("over.mp4", 5, (int)Page.store.AvailableFreeSpace + 1));
+        host.Click("txtSelect");
+        Assert.Equal("Select Files: There is not enough free space to perform the operation. - You may not have enough storage allocated for this operation. Please use the Add Storage button to make sure you have enough allocated disk space to edit these videos.", Warning());
     }
 
     [Fact]
     public void H4_DroppedVideosAreListedWithoutSizeLimit()
     {
         Catalog("Videos", "Holidays");
+        AddStorage(3);
         host.Drop("ClipContainer", Media("big.mp4", 5, 3145728));
         Assert.Equal("big.mp4", Text("txtFileName"));
         Assert.Equal(3145728, host.Find<StackPanel>("ClipStack").Children.Cast<ClipView>().Single().isfCurrentVideo.Length);
@@ -194,13 +208,17 @@ public class UploadManagerTests : IDisposable
     [Fact]
     public void H5_AddStorageShowsQuotaAndAsksForMore()
     {
+        Catalog("Videos", "Holidays");
+        host.Drop("ClipContainer", Media("a.mp4"));
         host.Click("txtUpdateStorage");
-        Assert.Matches(@"^Current Size:   [\d.]+ Meg$", Text("txtCurrent"));
-        Assert.Matches(@"^Space Left:   [\d.]+ Meg$", Text("txtSpaceLeft"));
-        host.Type("edtSize", "5");
+        Assert.Equal("Current Size:   1.048576 Meg", Text("txtCurrent"));
+        Assert.Equal("Space Left:   1.046576 Meg", Text("txtSpaceLeft"));
+        host.Type("edtSize", "50");
         host.Click("OKButton");
         Assert.Empty(host.OpenWindows);
-        Assert.Empty(host.Scripts.Where(s => s.Contains("Unhandled")));
+        Assert.Equal("isolated storage quota 51048576 bytes: granted", host.Requests.Single());
+        host.Click("txtUpdateStorage");
+        Assert.Equal("Current Size:   51.048576 Meg", Text("txtCurrent"));
     }
 
     [Fact]
@@ -371,6 +389,7 @@ public class UploadManagerTests : IDisposable
     public void TrialEditionRefusesClipsOf3MegabytesAndFullEditionTakesThem()
     {
         Catalog("Videos", "Holidays");
+        AddStorage(7);
         host.ChooseFiles(Media("under.mp4", 5, 3145727), Media("limit.mp4", 5, 3145728));
         host.Click("txtSelect");
         Assert.StartsWith("The file limit.mp4 is too large.", Warning());
@@ -444,12 +463,10 @@ public class UploadManagerTests : IDisposable
     }
 
     [Fact]
-    public void IsolatedStorageErrorsGiveFreeSpaceOrGeneralAdvice()
+    public void IsolatedStorageErrorsOtherThanFreeSpaceGiveGeneralAdvice()
     {
         MethodInfo process = typeof(MainPage).GetMethod("ProcessISOException", BindingFlags.NonPublic | BindingFlags.Instance);
         host.Run(TimeSpan.FromSeconds(0.1));
-        process.Invoke(Page, new object[] { new IsolatedStorageException("There is not enough free space to perform the operation."), "Select Files" });
-        Assert.Equal("Select Files: There is not enough free space to perform the operation. - You may not have enough storage allocated for this operation. Please use the Add Storage button to make sure you have enough allocated disk space to edit these videos.", Warning());
         process.Invoke(Page, new object[] { new IsolatedStorageException("Unable to delete the file."), "Delete" });
         Assert.Equal("Delete: Unable to delete the file. - There may be a problem with your Isolated Storage files. Please delete isolated storage for this application before running it again.", Warning());
     }

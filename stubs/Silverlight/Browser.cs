@@ -10,6 +10,7 @@ namespace System.Windows.Browser
         internal static List<string> Alerts = new List<string>();
         internal static List<string> Scripts = new List<string>();
         internal static List<string> Submits = new List<string>();
+        internal static List<string> Requests = new List<string>();
         internal static Dictionary<string, object> Scriptables = new Dictionary<string, object>();
         internal static Dictionary<string, string> QueryString = new Dictionary<string, string>();
         internal static HtmlWindow Window = new HtmlWindow();
@@ -21,6 +22,7 @@ namespace System.Windows.Browser
             Alerts = new List<string>();
             Scripts = new List<string>();
             Submits = new List<string>();
+            Requests = new List<string>();
             Scriptables = new Dictionary<string, object>();
             QueryString = new Dictionary<string, string>();
             foreach (string pair in (queryString ?? "").TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))

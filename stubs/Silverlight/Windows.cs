@@ -250,9 +250,10 @@ namespace System.Windows
             MouseButtonEventArgs e = new MouseButtonEventArgs { OriginalSource = this, position = this is FrameworkElement f ? new Point(f.ActualWidth / 2, f.ActualHeight / 2) : new Point() };
             for (UIElement el = this; el != null && !e.Handled; el = (el as FrameworkElement)?.Parent as UIElement)
             {
+                // A button handles its own mouse button events (its Click comes from them).
+                if (el is System.Windows.Controls.Primitives.ButtonBase) break;
                 MouseButtonEventHandler h = down ? el.MouseLeftButtonDown : el.MouseLeftButtonUp;
                 if (h != null) h(el, e);
-                if (el is System.Windows.Controls.Primitives.ButtonBase) break;
             }
         }
 

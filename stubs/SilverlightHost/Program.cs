@@ -106,7 +106,7 @@ static class Program
     class Seen
     {
         readonly AppHost host;
-        int alerts, scripts, submits;
+        int alerts, scripts, submits, requests;
         List<ChildWindow> windows = new List<ChildWindow>();
         string[] tree = new string[0];
 
@@ -117,9 +117,11 @@ static class Program
             foreach (string a in host.Alerts.Skip(alerts)) Console.WriteLine("alert: " + a);
             foreach (string s in host.Scripts.Skip(scripts)) Console.WriteLine("script: " + s);
             foreach (string s in host.Submits.Skip(submits)) Console.WriteLine("submit: " + s);
+            foreach (string r in host.Requests.Skip(requests)) Console.WriteLine("request: " + r);
             alerts = host.Alerts.Count;
             scripts = host.Scripts.Count;
             submits = host.Submits.Count;
+            requests = host.Requests.Count;
             var open = host.OpenWindows.ToList();
             foreach (ChildWindow c in windows.Except(open)) Console.WriteLine("window closed: " + c.GetType().Name);
             foreach (ChildWindow c in open.Except(windows)) Console.WriteLine("window opened: " + c.GetType().Name);

@@ -31,6 +31,7 @@ namespace Silverlight.Hosting
         public List<string> Alerts { get { return Browser.Alerts; } }
         public List<string> Scripts { get { return Browser.Scripts; } }
         public List<string> Submits { get { return Browser.Submits; } }
+        public List<string> Requests { get { return Browser.Requests; } }
         public IList<ChildWindow> OpenWindows { get { return ChildWindow.Open.ToList(); } }
 
         public static AppHost Start(Func<Application> factory, Uri source = null, IDictionary<string, string> initParams = null,
