@@ -213,12 +213,32 @@ public class UploadManagerTests : IDisposable
         host.Click("txtUpdateStorage");
         Assert.Equal("Current Size:   1.048576 Meg", Text("txtCurrent"));
         Assert.Equal("Space Left:   1.046576 Meg", Text("txtSpaceLeft"));
+        foreach (string size in new[] { "", "many" })
+        {
+            host.Type("edtSize", size);
+            host.Click("OKButton");
+            Assert.IsType<UpdateStorage>(host.OpenWindows.Single());
+        }
+        Assert.Empty(host.Requests);
         host.Type("edtSize", "50");
         host.Click("OKButton");
         Assert.Empty(host.OpenWindows);
         Assert.Equal("isolated storage quota 51048576 bytes: granted", host.Requests.Single());
         host.Click("txtUpdateStorage");
         Assert.Equal("Current Size:   51.048576 Meg", Text("txtCurrent"));
+        host.Click("CancelButton");
+
+        string blocked = Path.Combine(root, "blocked");
+        IOFile.WriteAllText(blocked, "");
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", blocked);
+        host.Click("txtUpdateStorage");
+        Assert.Equal("", Text("txtCurrent"));
+        host.Type("edtSize", "5");
+        host.Click("OKButton");
+        Assert.NotEmpty(Warning());
+        Assert.Empty(host.OpenWindows);
+        Assert.Single(host.Requests);
+        Assert.DoesNotContain(host.Scripts, s => s.Contains("Unhandled Error"));
     }
 
     [Fact]
@@ -364,11 +384,8 @@ public class UploadManagerTests : IDisposable
     [Fact]
     public void H11_UnhandledErrorIsReportedToPage()
     {
-        host.Click("txtUpdateStorage");
-        host.Type("edtSize", "many");
-        host.Click("OKButton");
-        Until(() => host.Scripts.Any(s => s.StartsWith("throw new Error(\"Unhandled Error in Silverlight Application The input string 'many'")));
-        Assert.Empty(host.OpenWindows);
+        Page.Dispatcher.BeginInvoke(() => { throw new InvalidOperationException("The store went away."); });
+        Until(() => host.Scripts.Any(s => s.StartsWith("throw new Error(\"Unhandled Error in Silverlight Application The store went away.")));
     }
 
     [Fact]
@@ -429,6 +446,15 @@ public class UploadManagerTests : IDisposable
         UpLoadProgress progress = host.OpenWindows.OfType<UpLoadProgress>().Single();
         Assert.Equal(new[] { "Failed(1)", "Failed(1)" }, ((StackPanel)progress.FindName("stackFiles")).Children.Cast<FileUploadIndicator>().Select(f => ((TextBlock)f.FindName("txtProgress")).Text));
         Assert.Equal(Visibility.Visible, host.Find("OKButton").Visibility);
+
+        host.Click("OKButton");
+        server.Stop();
+        host.Click("txtUpload");
+        Until(() => host.OpenWindows.OfType<YesNoWarning>().Any());
+        host.Click("YesButton");
+        UntilMessage("Uploading completed.");
+        progress = host.OpenWindows.OfType<UpLoadProgress>().Single();
+        Assert.Equal(new[] { "Failed(4)", "Failed(4)" }, ((StackPanel)progress.FindName("stackFiles")).Children.Cast<FileUploadIndicator>().Select(f => ((TextBlock)f.FindName("txtProgress")).Text));
     }
 
     [Fact]

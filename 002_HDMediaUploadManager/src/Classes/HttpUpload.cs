@@ -42,9 +42,8 @@ namespace HD_Media_Upload_Manager.Classes
             LibraryName = libraryname;
             CatalogName = catalogname;
 
-            // Parts are joined with "/" without escaping, so a name that contains "/" or spaces
-            // changes the path or makes the Uri invalid.
-            ServerPath = new Uri(domain + "/" + libraryname + "/" + catalogname + "/" + filename);
+            // Each name is escaped, so a "#", "%" or "/" in it stays part of that name.
+            ServerPath = new Uri(domain + "/" + Uri.EscapeDataString(libraryname) + "/" + Uri.EscapeDataString(catalogname) + "/" + Uri.EscapeDataString(filename));
             filebytes = bytes;
             HttpWebRequest request = WebRequestCreator.ClientHttp.Create(ServerPath) as HttpWebRequest;
             request.Method = "PUT";
@@ -60,42 +59,63 @@ namespace HD_Media_Upload_Manager.Classes
         private void RequestStreamCallback(IAsyncResult ar)
         {
             HttpWebRequest request = ar.AsyncState as HttpWebRequest;
-            Stream requestStream = request.EndGetRequestStream(ar);
-            
-            // Write the file in chunks
-            int chunkSize = 102400; // 100 kb
-            // With a 102400-byte buffer, a 250000-byte file goes out as writes of 102400, 102400
-            // and 45200 bytes.
-            byte[] bytes = new byte[chunkSize];
-
-            MemoryStream contentStream = new MemoryStream(this.filebytes);
-            int count = 0;
-            double countall = 0;
-            // Read chunk from source file
-            while ((count = contentStream.Read(bytes, 0, bytes.Length)) != 0)
+            Stream requestStream = null;
+            try
             {
-                // Write chunk to destination file
-                requestStream.Write(bytes, 0, count);
-                requestStream.Flush();
-                countall = countall + count;
-                // Progress is a percentage of the whole file; after the first of those three
-                // writes it is 40.96.
-                Percent = countall / TotalLength * 100;
-                // Skips posting progress while the percentage is zero.
-                if (Percent > 0)
-                {
-                    // The indicator belongs to the UI thread, so updates are posted through the
-                    // dispatcher from this callback.
-                    Sender.Dispatcher.BeginInvoke(() =>
-                    {
-                        Sender.ShowProgress.SetIndicatorPercent(FileName, Percent);
-                    });
-                }
-            }
-            // The body must be closed before BeginGetResponse, or the request is never finished.
-            requestStream.Close();
+                requestStream = request.EndGetRequestStream(ar);
+            
+                // Write the file in chunks
+                int chunkSize = 102400; // 100 kb
+                // With a 102400-byte buffer, a 250000-byte file goes out as writes of 102400, 102400
+                // and 45200 bytes.
+                byte[] bytes = new byte[chunkSize];
 
-            request.BeginGetResponse(new AsyncCallback(ResponseCallback), request);
+                MemoryStream contentStream = new MemoryStream(this.filebytes);
+                int count = 0;
+                double countall = 0;
+                // Read chunk from source file
+                while ((count = contentStream.Read(bytes, 0, bytes.Length)) != 0)
+                {
+                    // Write chunk to destination file
+                    requestStream.Write(bytes, 0, count);
+                    requestStream.Flush();
+                    countall = countall + count;
+                    // Progress is a percentage of the whole file; after the first of those three
+                    // writes it is 40.96.
+                    Percent = countall / TotalLength * 100;
+                    // Skips posting progress while the percentage is zero.
+                    if (Percent > 0)
+                    {
+                        // The indicator belongs to the UI thread, so updates are posted through the
+                        // dispatcher from this callback.
+                        Sender.Dispatcher.BeginInvoke(() =>
+                        {
+                            Sender.ShowProgress.SetIndicatorPercent(FileName, Percent);
+                        });
+                    }
+                }
+                // The body must be closed before BeginGetResponse, or the request is never finished.
+                requestStream.Close();
+
+                request.BeginGetResponse(new AsyncCallback(ResponseCallback), request);
+            }
+            catch (Exception)
+            {
+                // A refused or broken connection fails the file here, as a failed response does,
+                // and the upload goes on with the next one.
+                if (requestStream != null)
+                    requestStream.Close();
+                Sender.Dispatcher.BeginInvoke(() =>
+                {
+                    Sender.ShowProgress.SetIndicatorMessage(Sender.CurrentVideoFileUploading, "Failed(4)");
+                    Sender.ShowProgress.TurnOffSpinner(Sender.CurrentVideoFileUploading);
+                    Sender.VideoUploadListIndex++;
+                    if (Sender.VideoUploadListIndex <= Sender.VideoUploadListIndexMax)
+                        Sender.Upload(Sender.VideoUploadListIndex);
+                    else
+                        Sender.UploadThumbs();
+                });
+            }
         }
         private void ResponseCallback(IAsyncResult ar)
         {
@@ -105,6 +125,8 @@ namespace HD_Media_Upload_Manager.Classes
             {
                 // A failed PUT usually throws here, not during the writes.
                 response = request.EndGetResponse(ar);
+                // Nothing is read from the response, so it is closed to free the connection.
+                response.Close();
             }
             catch (WebException webex)
             {

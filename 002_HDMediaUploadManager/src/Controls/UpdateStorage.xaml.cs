@@ -22,8 +22,8 @@ namespace HD_Media_Upload_Manager.Controls
             
             try
             {
-                // If opening the store fails, a warning is shown but isoStore stays null, so the
-                // reads below throw.
+                // If opening the store fails, a warning is shown and isoStore stays null, so the
+                // sizes are left blank and OK asks for nothing.
                 isoStore = IsolatedStorageFile.GetUserStoreForApplication();
             }
             catch (IsolatedStorageException isoe)
@@ -37,6 +37,8 @@ namespace HD_Media_Upload_Manager.Controls
                 warning.Show();
                 
             }
+            if (isoStore == null)
+                return;
             // Sizes use decimal megabytes of 1,000,000 bytes, e.g. a 1,048,576-byte quota shows as
             // 1.048576 Meg.
             decimal SpaceLeft =  (decimal)isoStore.AvailableFreeSpace/1000000;
@@ -60,13 +62,16 @@ namespace HD_Media_Upload_Manager.Controls
         
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
+            // A blank, non-numeric or non-positive size leaves the dialog open to be corrected.
+            long size;
+            if (!long.TryParse(edtSize.Text, out size) || size <= 0)
+                return;
             this.DialogResult = true;
-            // long.Parse throws on blank or non-numeric input, and DialogResult is already set by
-            // then.
-            Requestedamount =  (long.Parse(edtSize.Text) * 1000000 );
+            Requestedamount =  (size * 1000000 );
             // Silverlight allows a quota increase only from a user-initiated event such as this
             // click, and it asks the user to confirm.
-            isoStore.IncreaseQuotaTo(isoStore.Quota + Requestedamount); 
+            if (isoStore != null)
+                isoStore.IncreaseQuotaTo(isoStore.Quota + Requestedamount); 
 
         }
 
