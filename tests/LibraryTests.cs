@@ -84,6 +84,12 @@ public class LibraryTests
             host.Click("GalleryRight");
             host.Click("GalleryRight");
             Assert.Equal(-702, Canvas.GetLeft(gallery));
+            Canvas.SetLeft(gallery, -400);
+            host.Click("GalleryLeft");
+            Assert.Equal(0, Canvas.GetLeft(gallery));
+            Canvas.SetLeft(gallery, -300);
+            host.Click("GalleryRight");
+            Assert.Equal(-702, Canvas.GetLeft(gallery));
 
             host.Click("CatalogItemCaption#2");
             host.Click("GalleryRight");
@@ -134,6 +140,11 @@ public class LibraryTests
             Assert.True(host.RunUntil(() => failed.Visibility == Visibility.Visible, TimeSpan.FromSeconds(35)));
             Assert.Null(preview.Source);
             Assert.Equal(Visibility.Collapsed, ((FrameworkElement)item.FindName("Buffering")).Visibility);
+
+            item.GetImageFromVideo("media/clip1.mp4");
+            Assert.True(host.RunUntil(() => preview.CurrentState == MediaElementState.Playing, Wait));
+            host.Leave("clip");
+            Assert.True(host.RunUntil(() => preview.Source == null, TimeSpan.FromSeconds(35)));
         }
         finally { host.Stop(); }
     }

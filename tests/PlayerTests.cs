@@ -88,6 +88,12 @@ public class PlayerTests : IDisposable
         host.Click("StopButton");
         Assert.True(Shown("PlaySymbol"));
         Until(() => host.Find<MediaElement>("StandardME").CurrentState == MediaElementState.Stopped);
+
+        player.VideoSource = new Uri(Path.Combine(AppContext.BaseDirectory, "data", "player", "live.ism", "Manifest")).AbsoluteUri;
+        Until(() => host.Find<Microsoft.Web.Media.SmoothStreaming.SmoothStreamingMediaElement>("SSME").CurrentState == Microsoft.Web.Media.SmoothStreaming.SmoothStreamingMediaElementState.Paused);
+        host.Click("PlayPauseButton");
+        Until(() => Text("CurrentTimeText") == "00:00:01");
+        Assert.Empty(host.Alerts);
     }
 
     [Fact]

@@ -129,12 +129,18 @@ public class ViewerTests
             Assert.Equal("Photo 7, full caption", Caption(host));
 
             host.Click("CatalogItemCaption");
-            var steps = new[] { "NextButton", "NextButton", "PreviousButton", "PreviousButton", "NextButton" }.Select(b => { host.Click(b); return Caption(host); }).ToArray();
-            Assert.Equal(new[] { "Photo 1", "Photo 2", "Photo 1", "Photo 7", "Photo 1" }, steps.Select(c => c.Replace(", full caption", "")));
+            var steps = new[] { "NextButton", "NextButton", "PreviousButton", "PreviousButton", "PreviousButton", "NextButton", "NextButton" }.Select(b => { host.Click(b); return Caption(host); }).ToArray();
+            Assert.Equal(new[] { "Photo 1", "Photo 2", "Photo 1", "Photo 7", "Photo 6", "Photo 7", "Photo 1" }, steps.Select(c => c.Replace(", full caption", "")));
 
             host.Click("CatalogItemCaption");
             var shown = Enumerable.Range(0, 8).Select(i => { host.Click("NextButton"); return Caption(host); }).ToArray();
             Assert.Equal(new[] { "Photo 1", "Photo 2", "Photo 3", "Photo 4", "Photo 5", "Photo 6", "Photo 7", "Photo 1" }, shown.Select(c => c.Replace(", full caption", "")));
+
+            host.Click("CatalogItemCaption#8");
+            Assert.Empty(host.Find<Canvas>("GalleryItemContainer").Children);
+            host.Click("NextButton");
+            host.Click("PreviousButton");
+            Assert.Equal("Photo 1, full caption", Caption(host));
         }
         finally { host.Stop(); }
     }

@@ -357,7 +357,8 @@ namespace eldevia.silverlight.controls
           
             // CurrentSlide holds the index of the slide to show next and wraps to 0 on reaching
             // SlideCount. With 3 slides the ticks show 0, 1, 2, 0. BuildSlideShow must have run
-            // first, and at least one slide is needed for the indexer.
+            // first; an album with no slides shows nothing.
+            if (SlideCount == 0) { return; }
             if (ImageFade_Out != null) { ImageFade_Out.Begin(); }
                 if (CurrentSlide == SlideCount) { CurrentSlide = 0; }
                 if (PlaceHolder != null) { PlaceHolderSource = Slides[CurrentSlide].PlaceHolder; }
@@ -418,6 +419,8 @@ namespace eldevia.silverlight.controls
             if (!isPaused) {
                 Pause();
             }
+            // An album with no pictures has no slide to show.
+            if (SlideCount == 0) { return; }
             if (ImageFade_Out != null) { ImageFade_Out.Begin(); }
             if (CurrentSlide == SlideCount) { CurrentSlide = 0; }
             if (PlaceHolder != null) { PlaceHolderSource = Slides[CurrentSlide].PlaceHolder; }
@@ -455,6 +458,7 @@ namespace eldevia.silverlight.controls
             {
                 Pause();
             }
+            if (SlideCount == 0) { return; }
             if (ImageFade_Out != null) { ImageFade_Out.Begin(); }
             // CurrentSlide is the slide after the one on screen (0 while the first is). The slide
             // before the one on screen is shown, the first wrapping to the last, and the index is
@@ -1475,6 +1479,7 @@ namespace eldevia.silverlight.controls
                 StreamResourceInfo SkinInfo = Application.GetResourceStream(new Uri(skinSource, UriKind.Relative));
                 TextReader tr = new StreamReader(SkinInfo.Stream);
                 ControlXaml = tr.ReadToEnd();
+                tr.Close();
                 // The skin's root element must be a Canvas. Any other root leaves MainCanvas null,
                 // and every later FindName call depends on it.
                 MainCanvas = XamlReader.Load(ControlXaml.Replace("\r\n", "")) as Canvas;

@@ -25,7 +25,8 @@ namespace eldevia.silverlight.controls
                     }
                     if (VideoWindow.CurrentState == System.Windows.Media.MediaElementState.Playing)
                     {
-                        if (TotalTimeText != null)
+                        // A live stream's duration has no time span, so it shows no total time.
+                        if (TotalTimeText != null && VideoWindow.NaturalDuration.HasTimeSpan)
                         {
                             // Hours, Minutes and Seconds are components, not totals, so a running
                             // time of 1 day 2 hours 3 minutes 4 seconds shows as "02:03:04".
@@ -40,6 +41,7 @@ namespace eldevia.silverlight.controls
                         // This path assumes BufferingArea exists; any exception is caught below
                         // and shown as a browser alert.
                         BufferingArea.Visibility = System.Windows.Visibility.Visible;
+                        BufferingText.Visibility = System.Windows.Visibility.Visible;
                         if (BufferingArea_Buffer != null) BufferingArea_Buffer.Begin();
                     }
                     // Opening, license acquisition and individualizing all delay playback, so they
@@ -47,6 +49,7 @@ namespace eldevia.silverlight.controls
                     if ((VideoWindow.CurrentState == System.Windows.Media.MediaElementState.Opening) || (VideoWindow.CurrentState == System.Windows.Media.MediaElementState.AcquiringLicense) || (VideoWindow.CurrentState == System.Windows.Media.MediaElementState.Individualizing))
                     {
                         BufferingArea.Visibility = System.Windows.Visibility.Visible;
+                        BufferingText.Visibility = System.Windows.Visibility.Visible;
                         if (BufferingArea_Buffer != null) BufferingArea_Buffer.Begin();
                     }
                     // The position timer runs only while media can advance and stops on pause,
@@ -72,7 +75,8 @@ namespace eldevia.silverlight.controls
                     }
                     if (VideoWindow.CurrentState == Microsoft.Web.Media.SmoothStreaming.SmoothStreamingMediaElementState.Playing)
                     {
-                        if (TotalTimeText != null)
+                        // A live stream's duration has no time span, so it shows no total time.
+                        if (TotalTimeText != null && VideoWindow.NaturalDuration.HasTimeSpan)
                         {
                             TotalTimeText.Text = string.Format("{0:00}:{1:00}:{2:00}", VideoWindow.NaturalDuration.TimeSpan.Hours, VideoWindow.NaturalDuration.TimeSpan.Minutes, VideoWindow.NaturalDuration.TimeSpan.Seconds);
                         }
@@ -81,11 +85,13 @@ namespace eldevia.silverlight.controls
                     if (VideoWindow.CurrentState == Microsoft.Web.Media.SmoothStreaming.SmoothStreamingMediaElementState.Buffering)
                     {
                         BufferingArea.Visibility = System.Windows.Visibility.Visible;
+                        BufferingText.Visibility = System.Windows.Visibility.Visible;
                         if (BufferingArea_Buffer != null) BufferingArea_Buffer.Begin();
                     }
                     if ((VideoWindow.CurrentState == Microsoft.Web.Media.SmoothStreaming.SmoothStreamingMediaElementState.Opening) || (VideoWindow.CurrentState == Microsoft.Web.Media.SmoothStreaming.SmoothStreamingMediaElementState.AcquiringLicense) || (VideoWindow.CurrentState == Microsoft.Web.Media.SmoothStreaming.SmoothStreamingMediaElementState.Individualizing))
                     {
                         BufferingArea.Visibility = System.Windows.Visibility.Visible;
+                        BufferingText.Visibility = System.Windows.Visibility.Visible;
                         if (BufferingArea_Buffer != null) BufferingArea_Buffer.Begin();
                     }
                     if ((VideoWindow.CurrentState == Microsoft.Web.Media.SmoothStreaming.SmoothStreamingMediaElementState.Paused) || (VideoWindow.CurrentState == Microsoft.Web.Media.SmoothStreaming.SmoothStreamingMediaElementState.Stopped) || (VideoWindow.CurrentState == Microsoft.Web.Media.SmoothStreaming.SmoothStreamingMediaElementState.Closed))

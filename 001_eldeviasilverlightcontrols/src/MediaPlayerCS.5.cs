@@ -127,7 +127,7 @@ namespace eldevia.silverlight.controls
                 uri = new Uri(placeholderSource, UriKind.Relative);
                 source = new BitmapImage(uri);
                 PlaceholderImage.Source = source;
-                if (PlaceHolder != null) PlaceholderImage.Opacity = 1.0;
+                PlaceholderImage.Opacity = 1.0;
             }
 
             if (PlaceHolder != null)

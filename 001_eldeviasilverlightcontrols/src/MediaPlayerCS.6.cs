@@ -173,7 +173,7 @@ namespace eldevia.silverlight.controls
             if (CurrentTimeText != null) { CurrentTimeText.Text = time; }
             if (TextTimeBalloon != null) { TextTimeBalloon.Text = time; }
 
-            double duration = VideoWindow.NaturalDuration.TimeSpan.TotalMilliseconds;
+            double duration = VideoWindow.NaturalDuration.HasTimeSpan ? VideoWindow.NaturalDuration.TimeSpan.TotalMilliseconds : 0;
             if (duration > 0)
             {
                 if (TimeThumb != null) { Canvas.SetLeft(TimeThumb, TimeThumbLeft + ((TimeThumbMaxLeft - TimeThumbLeft) * position.TotalMilliseconds / duration)); }
@@ -369,7 +369,7 @@ namespace eldevia.silverlight.controls
         //Mouse Down TimeSlider - seeks to the point clicked.
         private void TimeSlider_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            if (isScrubbable)
+            if (isScrubbable && VideoWindow.NaturalDuration.HasTimeSpan)
             {
                 if (PauseWhenSeeking) { Pause(); }
                 VideoWindow.Position = TimeSpan.FromMilliseconds(VideoWindow.NaturalDuration.TimeSpan.TotalMilliseconds * e.GetPosition(TimeSlider).X / TimeSliderWidth);

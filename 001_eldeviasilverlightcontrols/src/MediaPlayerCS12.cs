@@ -70,6 +70,7 @@ namespace eldevia.silverlight.controls
                 StreamResourceInfo skin = Application.GetResourceStream(new Uri(skinSource, UriKind.Relative));
                 StreamReader skinreader = new StreamReader(skin.Stream);
                 ControlXaml = skinreader.ReadToEnd();
+                skinreader.Close();
 
                 // Line breaks are stripped before parsing; a skin that needs a literal CRLF inside
                 // text content will lose it.
@@ -311,9 +312,8 @@ namespace eldevia.silverlight.controls
                 // width minus the thumb width. For example, left 10, slider 200 and thumb 12 give
                 // a maximum left of 198.
                 TimeThumbLeft = Canvas.GetLeft(TimeThumb);
-                // TimeSlider is not null-checked here, so a skin with a TimeThumb but no
-                // TimeSlider throws.
-                TimeThumbMaxLeft = TimeThumbLeft + (TimeSlider.Width - TimeThumb.Width);
+                // TimeSliderWidth stays 0 in a skin with a TimeThumb but no TimeSlider.
+                TimeThumbMaxLeft = TimeThumbLeft + (TimeSliderWidth - TimeThumb.Width);
             }
             if (TimeSlider_Highlight != null)
             {

@@ -192,9 +192,10 @@ namespace eldevia.silverlight.controls
                 // Yaxis unchanged.
                 if (player.VideoWindow.VideoDownloadTrack.Bitrate == tmp2.Bitrate)
                 {
-                    // Index 0 maps to the bottom row and 7 to the top. Any other index has no row
-                    // and keeps the previous Yaxis.
-                    switch (tmp2.Index)
+                    // The track's place in the list picks its row, as it does its label: the first
+                    // maps to the bottom row and the eighth to the top. Later ones have no row and
+                    // keep the previous Yaxis.
+                    switch (tracklist.IndexOf(tmp2))
                     {
                         case 0:
                             Yaxis = Canvas.GetTop(linerate1);

@@ -202,16 +202,19 @@ namespace mpcsblue.classes
                 // Canvas.Left is zero or negative while scrolled, so negating it gives how far the
                 // strip has moved; e.g. Left -702 gives oldLeft 702.
                 double oldLeft = Canvas.GetLeft(GalleryItemContainer) * -1;
+                // A click during a slide reads Left between two pages, so the move is counted
+                // from the nearest page: oldLeft 300 gives page 0, 400 gives page 702.
+                double page = Math.Round(oldLeft / 702) * 702;
 
                 // A strip no wider than one 702-pixel page has nothing to scroll.
                 if (GalleryItemContainer.Width > 702)
                 {
                     // Moves only while content remains past the current page; e.g. width 1404 and
-                    // oldLeft 702 stops, since 1404 is not greater than 1404.
-                    if (GalleryItemContainer.Width > (oldLeft + 702))
+                    // page 702 stops, since 1404 is not greater than 1404.
+                    if (GalleryItemContainer.Width > (page + 702))
                     {
                         // A fresh storyboard is built on every click, so rapid clicks start
-                        // overlapping slides, each reading Left as it is at that moment.
+                        // overlapping slides, each starting from Left as it is at that moment.
                         Duration theDuration = new Duration(TimeSpan.FromSeconds(1));
                         Storyboard tmpSB = new Storyboard();
                         tmpSB.Duration = theDuration;
@@ -229,8 +232,8 @@ namespace mpcsblue.classes
                         
                         EasingDoubleKeyFrame moveFrame2 = new EasingDoubleKeyFrame();
                         moveFrame2.KeyTime = System.Windows.Media.Animation.KeyTime.FromTimeSpan(new TimeSpan(0, 0, 1));
-                        // Example: oldLeft 0 ends at Left -702; oldLeft 702 ends at -1404.
-                        moveFrame2.Value = (oldLeft + 702) * -1;
+                        // Example: page 0 ends at Left -702; page 702 ends at -1404.
+                        moveFrame2.Value = (page + 702) * -1;
 
                         // The elastic ease-out overshoots the target once and settles there by the
                         // end of the one-second frame.
@@ -265,6 +268,8 @@ namespace mpcsblue.classes
             if (GalleryItemContainer != null)
             {
                 double oldLeft = Canvas.GetLeft(GalleryItemContainer) * -1;
+                // As for the right arrow, the move is counted from the nearest page.
+                double page = Math.Round(oldLeft / 702) * 702;
 
                 if (GalleryItemContainer.Width > 702)
                 {
@@ -288,10 +293,9 @@ namespace mpcsblue.classes
 
                         EasingDoubleKeyFrame moveFrame2 = new EasingDoubleKeyFrame();
                         moveFrame2.KeyTime = System.Windows.Media.Animation.KeyTime.FromTimeSpan(new TimeSpan(0, 0, 1));
-                        // Example: oldLeft 1404 ends at Left -702. Starting from an offset that is
-                        // not a multiple of 702, the result can go past 0, leaving a gap on the
-                        // left.
-                        moveFrame2.Value = (oldLeft - 702) * -1;
+                        // Example: page 1404 ends at Left -702. Page 0, a click during a slide
+                        // back to the start, ends at Left 0 rather than past it.
+                        moveFrame2.Value = Math.Max(0, page - 702) * -1;
 
                         ElasticEase moveEase = new ElasticEase();
                         moveEase.EasingMode = EasingMode.EaseOut;

@@ -83,7 +83,7 @@ namespace Microsoft.Web.Media.SmoothStreaming
             get
             {
                 TimeSpan p = position + clock.Elapsed;
-                return p > NaturalDuration.TimeSpan ? NaturalDuration.TimeSpan : p;
+                return NaturalDuration.HasTimeSpan && p > NaturalDuration.TimeSpan ? NaturalDuration.TimeSpan : p;
             }
             set
             {
@@ -148,7 +148,9 @@ namespace Microsoft.Web.Media.SmoothStreaming
         void ReadManifest(XElement media)
         {
             double timeScale = (double?)media.Attribute("TimeScale") ?? 10000000;
-            NaturalDuration = new Duration(TimeSpan.FromTicks((long)((long)media.Attribute("Duration") * (10000000 / timeScale))));
+            // A live stream is open-ended: its duration has no time span.
+            if (string.Equals((string)media.Attribute("IsLive"), "TRUE", StringComparison.OrdinalIgnoreCase)) NaturalDuration = Duration.Automatic;
+            else NaturalDuration = new Duration(TimeSpan.FromTicks((long)((long)media.Attribute("Duration") * (10000000 / timeScale))));
             XElement video = media.Elements("StreamIndex").FirstOrDefault(s => (string)s.Attribute("Type") == "video");
             if (video == null) return;
             var stream = new StreamInfo();

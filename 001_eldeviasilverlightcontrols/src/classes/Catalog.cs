@@ -89,6 +89,7 @@ namespace eldevia.silverlight.controls.classes
 
         TextReader tr = new StreamReader(sri.Stream);
         ControlXaml = tr.ReadToEnd();
+        tr.Close();
 
         // CRLF pairs are stripped before parsing. If the root element is not a Canvas, the `as`
         // cast gives null and that null is added as a child.

@@ -66,6 +66,7 @@ namespace eldevia.silverlight.controls.classes
             StreamResourceInfo ri = Application.GetResourceStream(new Uri(skinpath, UriKind.Relative));
             TextReader _textReader = new StreamReader(ri.Stream);
             ControlXaml = _textReader.ReadToEnd();
+            _textReader.Close();
             // Line breaks are stripped before parsing. If the root element is not a Canvas, the
             // "as" cast yields null and that null is what gets added.
             MainCanvas = XamlReader.Load(ControlXaml.Replace("\r\n", "")) as Canvas;

@@ -43,6 +43,7 @@ namespace eldevia.silverlight.controls.classes
             StreamResourceInfo ri = Application.GetResourceStream(new Uri(skinpath, UriKind.Relative));
             TextReader _textReader = new StreamReader(ri.Stream);
             ControlXaml = _textReader.ReadToEnd();
+            _textReader.Close();
             MainCanvas = XamlReader.Load(ControlXaml.Replace("\r\n", "")) as Canvas;
             Children.Add(MainCanvas);
         }

@@ -8,12 +8,12 @@ namespace eldevia.silverlight.controls.classes
 
     public static class Generator
     {
+        // One generator for every call, so calls made close together give different strings.
+        private static readonly Random random = new Random();
 
         public static string RandomString(int size, bool lowerCase)
         {
             StringBuilder builder = new StringBuilder();
-            // A fresh Random per call; calls made close together can return the same string.
-            Random random = new Random();
             char ch;
             for (int i = 0; i < size; i++)
             {

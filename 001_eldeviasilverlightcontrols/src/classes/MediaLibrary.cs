@@ -63,6 +63,7 @@ namespace eldevia.silverlight.controls.classes
             TextReader tr = new StreamReader(r.Stream);
 
             ControlXaml = tr.ReadToEnd();
+            tr.Close();
             // Line breaks are stripped before parsing; the root must be a Canvas or MainCanvas
             // becomes null and the Add below fails.
             MainCanvas = XamlReader.Load(ControlXaml.Replace("\r\n", "")) as Canvas;

@@ -25,13 +25,12 @@ namespace eldevia.silverlight.controls.controls
         /// </summary>
         ImageViewerCS viewer;
         /// <summary>
-        /// Replaced with a new timer on every MediaOpened, so only the latest timer is reachable
-        /// for Stop.
+        /// Stopped and replaced with a new timer on every MediaOpened.
         /// </summary>
         System.Windows.Threading.DispatcherTimer cliptimer;
         /// <summary>
-        /// Shared by both snapshot handlers and never reset, so the 15 and 60 tick limits count
-        /// across every opening of this item.
+        /// Shared by both snapshot handlers and reset on every MediaOpened, so the 15 and 60 tick
+        /// limits count from each opening of this item.
         /// </summary>
         private int clipcounter = 0;
         
@@ -207,12 +206,14 @@ namespace eldevia.silverlight.controls.controls
             //add new gallery items
             foreach (Canvas gallery in gallerys)
             {
-              // Unlike the player branch there is no null check here, so a null entry makes Add
-              // throw.
-              viewer.GalleryItemContainer.Children.Add(gallery);
-              Canvas.SetLeft(gallery as Canvas, countx);
-              countx += 112;
-              viewer.GalleryItemContainer.Width += 112;
+              // As in the player branch, null entries (a catalog with no clips) are skipped.
+              if (gallery != null)
+              {
+                viewer.GalleryItemContainer.Children.Add(gallery);
+                Canvas.SetLeft(gallery as Canvas, countx);
+                countx += 112;
+                viewer.GalleryItemContainer.Width += 112;
+              }
             }
 
             //show and build gallery and render any overflow
@@ -300,6 +301,9 @@ namespace eldevia.silverlight.controls.controls
           // Playback has to start before the timer can see the Playing state and pause on a frame.
           ssmeclip.Play();
 
+          // A new opening stops the earlier timer and counts its ticks from zero.
+          if (cliptimer != null) cliptimer.Stop();
+          clipcounter = 0;
           cliptimer = new DispatcherTimer();
           // 500 ms ticks: 15 ticks make the 7.5 second buffering wait and 60 ticks make 30 seconds
           // before giving up.
@@ -317,6 +321,9 @@ namespace eldevia.silverlight.controls.controls
         {
           clip.Play();
 
+          // A new opening stops the earlier timer and counts its ticks from zero.
+          if (cliptimer != null) cliptimer.Stop();
+          clipcounter = 0;
           cliptimer = new DispatcherTimer();
           cliptimer.Interval = new TimeSpan(0, 0, 0, 0, 500);
           cliptimer.Tick += new EventHandler(takeSnapShot);
@@ -362,8 +369,7 @@ namespace eldevia.silverlight.controls.controls
 
             cliptimer.Stop();
 
-            // Clearing the source ends the attempt. The counter is not reset, so a later open that
-            // buffers goes straight past the wait.
+            // Clearing the source ends the attempt; a later open counts its ticks from zero.
             clip.Source = null;
           }
         }

@@ -24,8 +24,8 @@ namespace eldevia.silverlight.controls.controls
         /// </summary>
         ImageViewerCS viewer;
         /// <summary>
-        /// Counts ticks for both snapshot handlers and is never reset, so the limits cover the
-        /// item's whole lifetime.
+        /// Counts ticks for both snapshot handlers and is reset on every MediaOpened, so the
+        /// limits count from each opening.
         /// </summary>
         private int clipcounter = 0;
         /// <summary>
@@ -33,7 +33,7 @@ namespace eldevia.silverlight.controls.controls
         /// </summary>
         private int playcounter = 0;
         /// <summary>
-        /// Replaced on each MediaOpened; only the newest timer can be stopped by the handlers.
+        /// Stopped and replaced on each MediaOpened.
         /// </summary>
         DispatcherTimer cliptimer;
 
@@ -186,6 +186,9 @@ namespace eldevia.silverlight.controls.controls
           // Starts playback so the timer can catch a Playing frame to pause on.
           ssmeclip.Play();
 
+          // A new opening stops the earlier timer and counts its ticks from zero.
+          if (cliptimer != null) cliptimer.Stop();
+          clipcounter = 0;
           cliptimer = new DispatcherTimer();
           // 500 ms ticks: 15 ticks are 7.5 seconds and 60 ticks are 30 seconds.
           cliptimer.Interval = new TimeSpan(0, 0, 0, 0, 500);
@@ -203,6 +206,9 @@ namespace eldevia.silverlight.controls.controls
           // Starts playback so the timer can catch a Playing frame to pause on.
           clip.Play();
 
+          // A new opening stops the earlier timer and counts its ticks from zero.
+          if (cliptimer != null) cliptimer.Stop();
+          clipcounter = 0;
           cliptimer = new DispatcherTimer();
           // Same 500 ms interval as the stream path.
           cliptimer.Interval = new TimeSpan(0, 0, 0, 0, 500);
@@ -337,7 +343,7 @@ namespace eldevia.silverlight.controls.controls
         /// <param name="sender">event sender</param>
         void takeSnapShot(Object o, EventArgs sender) //Currently not using sender.
         {
-          // Ticks add up across openings because this counter is never reset.
+          // Ticks count from the last opening.
           clipcounter++;
 
           // Waits while Buffering only up to tick 15; later non-Playing ticks are ignored until
