@@ -24,10 +24,10 @@ namespace mpcsblue.classes
         private Storyboard m_galleryLeft_Leave;
         private Storyboard m_galleryRight_Enter;
         private Storyboard m_galleryRight_Leave;
-        private Storyboard m_galleryDown_Down;
-        private Storyboard m_galleryDown_Up;
-        private Storyboard m_galleryUp_Down;
-        private Storyboard m_galleryUp_Up;
+        private Storyboard m_galleryLeft_Down;
+        private Storyboard m_galleryLeft_Up;
+        private Storyboard m_galleryRight_Down;
+        private Storyboard m_galleryRight_Up;
 
         public bluegallery(string SkinPath) : base(SkinPath)
         {
@@ -135,32 +135,28 @@ namespace mpcsblue.classes
             set { m_galleryRight_Leave = value; }
         }
 
-        /// <summary>
-        /// The backing fields carry other names, but each property is paired consistently with its
-        /// own field.
-        /// </summary>
         private Storyboard GalleryLeft_Down
         {
-            get { return m_galleryDown_Down; }
-            set { m_galleryDown_Down = value; }
+            get { return m_galleryLeft_Down; }
+            set { m_galleryLeft_Down = value; }
         }
 
         private Storyboard GalleryLeft_Up
         {
-            get { return m_galleryDown_Up; }
-            set { m_galleryDown_Up = value; }
+            get { return m_galleryLeft_Up; }
+            set { m_galleryLeft_Up = value; }
         }
 
         private Storyboard GalleryRight_Down
         {
-            get { return m_galleryUp_Down; }
-            set { m_galleryUp_Down = value; }
+            get { return m_galleryRight_Down; }
+            set { m_galleryRight_Down = value; }
         }
 
         private Storyboard GalleryRight_Up
         {
-            get { return m_galleryUp_Up; }
-            set { m_galleryUp_Up = value; }
+            get { return m_galleryRight_Up; }
+            set { m_galleryRight_Up = value; }
         }
 
 

@@ -43,8 +43,8 @@ namespace mpcsblue.classes
             MainCanvas.Children.Clear();
             MainCanvas.Children.Add(Library);
 
-            this.MouseEnter += new System.Windows.Input.MouseEventHandler(DemoMediaLibrary_MouseEnter);
-            this.MouseLeave += new System.Windows.Input.MouseEventHandler(DemoMediaLibrary_MouseLeave);
+            this.MouseEnter += new System.Windows.Input.MouseEventHandler(bluemedialibrary_MouseEnter);
+            this.MouseLeave += new System.Windows.Input.MouseEventHandler(bluemedialibrary_MouseLeave);
         }
 
         public override void BuildCatalog()
@@ -175,11 +175,11 @@ namespace mpcsblue.classes
         }
 
         #region Events
-        void DemoMediaLibrary_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
+        void bluemedialibrary_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
         }
 
-        void DemoMediaLibrary_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        void bluemedialibrary_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
         }
     #endregion
