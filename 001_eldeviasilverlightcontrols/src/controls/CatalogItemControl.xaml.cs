@@ -210,7 +210,7 @@ namespace eldevia.silverlight.controls.controls
               if (gallery != null)
               {
                 viewer.GalleryItemContainer.Children.Add(gallery);
-                Canvas.SetLeft(gallery as Canvas, countx);
+                Canvas.SetLeft(gallery, countx);
                 countx += 112;
                 viewer.GalleryItemContainer.Width += 112;
               }
@@ -247,7 +247,7 @@ namespace eldevia.silverlight.controls.controls
               if (gallery != null)
               {
                 player.GalleryItemContainer.Children.Add(gallery);
-                Canvas.SetLeft(gallery as Canvas, countx);
+                Canvas.SetLeft(gallery, countx);
                 countx += 112;
                 player.GalleryItemContainer.Width += 112;
               }
