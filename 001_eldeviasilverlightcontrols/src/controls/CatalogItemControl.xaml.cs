@@ -94,18 +94,18 @@ namespace eldevia.silverlight.controls.controls
           MainCanvas.MouseLeftButtonDown += new MouseButtonEventHandler(MainCanvas_MouseLeftButtonDown);
           
           //wire up clip and image mouse interactivity          
-          clip.MouseEnter += new MouseEventHandler(delegate(object e, MouseEventArgs o) { clip.Play(); });
+          clip.MouseEnter += new MouseEventHandler(delegate(object sender, MouseEventArgs e) { clip.Play(); });
           // Hovering the preview plays it and leaving pauses it, so the preview only advances
           // under the pointer.
-          clip.MouseLeave += new MouseEventHandler(delegate(object e, MouseEventArgs o) { clip.Pause(); });
+          clip.MouseLeave += new MouseEventHandler(delegate(object sender, MouseEventArgs e) { clip.Pause(); });
 
           // MediaOpened starts the snapshot timer; MediaFailed shows the failure text without
           // waiting for the timer.
           clip.MediaOpened += new RoutedEventHandler(clip_MediaOpened);
           clip.MediaFailed += new EventHandler<ExceptionRoutedEventArgs>(clip_MediaFailed);
 
-          ssmeclip.MouseEnter += new MouseEventHandler(delegate(object e, MouseEventArgs o) { ssmeclip.Play(); });
-          ssmeclip.MouseLeave += new MouseEventHandler(delegate(object e, MouseEventArgs o) { ssmeclip.Pause(); });
+          ssmeclip.MouseEnter += new MouseEventHandler(delegate(object sender, MouseEventArgs e) { ssmeclip.Play(); });
+          ssmeclip.MouseLeave += new MouseEventHandler(delegate(object sender, MouseEventArgs e) { ssmeclip.Pause(); });
 
           ssmeclip.MediaOpened += new RoutedEventHandler(ssmeclip_MediaOpened);
           ssmeclip.MediaFailed += new EventHandler<ExceptionRoutedEventArgs>(ssmeclip_MediaFailed);

@@ -123,9 +123,9 @@ namespace eldevia.silverlight.controls.controls
           // Image, plain clip and stream clip all go to SetSources, so clicking any visible layer
           // selects the item.
           clip.MouseLeftButtonDown +=new MouseButtonEventHandler(clip_MouseLeftButtonDown);
-          clip.MouseEnter += new MouseEventHandler(delegate(object e, MouseEventArgs o) { clip.Play(); });
+          clip.MouseEnter += new MouseEventHandler(delegate(object sender, MouseEventArgs e) { clip.Play(); });
           // Hovering plays the preview and leaving pauses it.
-          clip.MouseLeave += new MouseEventHandler(delegate(object e, MouseEventArgs o) { clip.Pause(); });
+          clip.MouseLeave += new MouseEventHandler(delegate(object sender, MouseEventArgs e) { clip.Pause(); });
 
           clip.MediaOpened += new RoutedEventHandler(clip_MediaOpened);
           // Failure is shown right away, apart from the 60-tick timeout in the snapshot handlers.
@@ -133,8 +133,8 @@ namespace eldevia.silverlight.controls.controls
 
           // Wired like the plain clip so the smooth streaming preview behaves the same.
           ssmeclip.MouseLeftButtonDown += new MouseButtonEventHandler(ssmeclip_MouseLeftButtonDown);
-          ssmeclip.MouseEnter += new MouseEventHandler(delegate(object e, MouseEventArgs o) { ssmeclip.Play(); });
-          ssmeclip.MouseLeave += new MouseEventHandler(delegate(object e, MouseEventArgs o) { ssmeclip.Pause(); });
+          ssmeclip.MouseEnter += new MouseEventHandler(delegate(object sender, MouseEventArgs e) { ssmeclip.Play(); });
+          ssmeclip.MouseLeave += new MouseEventHandler(delegate(object sender, MouseEventArgs e) { ssmeclip.Pause(); });
 
           ssmeclip.MediaOpened += new RoutedEventHandler(ssmeclip_MediaOpened);
           // MediaOpened starts the snapshot timer for the stream element.
