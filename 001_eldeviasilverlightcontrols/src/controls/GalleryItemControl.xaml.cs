@@ -339,9 +339,9 @@ namespace eldevia.silverlight.controls.controls
         /// <summary>
         /// This method will take the Snapshot of the MediaElement on the Gallery Items Item Mouse Enter Event (up to: http://code.msdn.microsoft.com/silverlightmultimediapr/Release/ProjectReleases.aspx?ReleaseId=4287 CurrentState=16)
         /// </summary>
-        /// <param name="o">object that has the preview and that generates the items update methods</param>
-        /// <param name="sender">event sender</param>
-        void takeSnapShot(Object o, EventArgs sender) //Currently not using sender.
+        /// <param name="sender">object that has the preview and that generates the items update methods</param>
+        /// <param name="e">event arguments</param>
+        void takeSnapShot(Object sender, EventArgs e) //Currently not using sender.
         {
           // Ticks count from the last opening.
           clipcounter++;
@@ -383,9 +383,9 @@ namespace eldevia.silverlight.controls.controls
         /// <summary>
         /// This method will take the Snapshot of the smoothstreaming element on the Gallery Items Item Mouse Enter Event (up to: http://code.msdn.microsoft.com/silverlightmultimediapr/Release/ProjectReleases.aspx?ReleaseId=4287 CurrentState=16)
         /// </summary>
-        /// <param name="o">object that has the preview and that generates the items update methods</param>
-        /// <param name="sender">event sender</param>
-        void takessmeSnapShot(Object o, EventArgs sender) //Currently not using sender.
+        /// <param name="sender">object that has the preview and that generates the items update methods</param>
+        /// <param name="e">event arguments</param>
+        void takessmeSnapShot(Object sender, EventArgs e) //Currently not using sender.
         {
           // Increments the same counter as takeSnapShot.
           clipcounter++;
