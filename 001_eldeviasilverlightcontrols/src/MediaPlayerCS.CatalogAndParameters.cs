@@ -155,7 +155,7 @@ namespace eldevia.silverlight.controls
             // VideoWindow holds.
             if (VideoWindow != null)
             {
-                ((dynamic)VideoWindow).AutoPlay = autoPlay;
+                VideoWindow.AutoPlay = autoPlay;
             }
         }
 
