@@ -1227,7 +1227,7 @@ namespace HD_Media_Upload_Manager
        {
            try
            {
-               string filename = ((String)VideoUploadList[VideoUploadListIndex]).ToString();
+               string filename = VideoUploadList[VideoUploadListIndex].ToString();
                if (Path.GetExtension(filename).Equals(".mp4") || Path.GetExtension(filename).Equals(".wmv"))
                {
                    CurrentVideoFileUploading = filename;
@@ -1282,7 +1282,7 @@ namespace HD_Media_Upload_Manager
                Dispatcher.BeginInvoke(delegate()
                {
                    this.txtUpload.Foreground = new SolidColorBrush(Color.FromArgb(255, 163, 234, 247));
-                   warning = new Controls.Warning("The file " + ((String)VideoUploadList[VideoUploadListIndex]).ToString() + " appears to be too large for SharePoint or your local computer available memory. Please check that the file was actually uploaded");
+                   warning = new Controls.Warning("The file " + VideoUploadList[VideoUploadListIndex].ToString() + " appears to be too large for SharePoint or your local computer available memory. Please check that the file was actually uploaded");
                    warning.Show();
                    if (ShowProgress != null)
                    {
@@ -1346,7 +1346,7 @@ namespace HD_Media_Upload_Manager
            {
                // The index argument is ignored here as well. ImageUploadListIndex is the cursor,
                // and OnUpLoadThumbSucceeded and AsyncUploadThumbsError advance it.
-               string filename = ((String)ImageUploadList[ImageUploadListIndex]).ToString();
+               string filename = ImageUploadList[ImageUploadListIndex].ToString();
                if (Path.GetExtension(filename).Equals(".jpg"))
                {
                    CurrentImageFileUploading = filename;
@@ -1385,10 +1385,9 @@ namespace HD_Media_Upload_Manager
 
        void OnUpLoadThumbSucceeded(object sender, ClientRequestSucceededEventArgs args)
        {
-           System.Action runOnUIThread = null;
            try
            {
-               Dispatcher.BeginInvoke(runOnUIThread = () =>
+               Dispatcher.BeginInvoke(() =>
                {
                  
                    if (ShowProgress != null)
@@ -1470,7 +1469,7 @@ namespace HD_Media_Upload_Manager
            // use 32K.
            if (initialLength < 1)
            {
-               initialLength = (long)32768;
+               initialLength = 32768;
            }
 
            byte[] buffer = new byte[initialLength];

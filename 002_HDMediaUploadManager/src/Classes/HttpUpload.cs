@@ -53,7 +53,7 @@ namespace HD_Media_Upload_Manager.Classes
             request.ContentLength = filebytes.Length;
             // The file bytes are written in RequestStreamCallback once the request stream is
             // ready.
-            IAsyncResult r = (IAsyncResult)request.BeginGetRequestStream(new AsyncCallback(RequestStreamCallback), request);
+            IAsyncResult r = request.BeginGetRequestStream(new AsyncCallback(RequestStreamCallback), request);
         }
 
         private void RequestStreamCallback(IAsyncResult ar)
