@@ -18,7 +18,7 @@ namespace HD_Media_Upload_Manager.Controls
 {
     public partial class ClipView : UserControl
     {
-        private MainPage Player; //to pass button click funcitons to main page
+        private MainPage Page; //to pass button click funcitons to main page
 
         private bool isselected;
         public bool isSelected
@@ -62,7 +62,7 @@ namespace HD_Media_Upload_Manager.Controls
         /// <summary>
         /// The stream stays open for the life of the clip and is closed only by the delete button.
         /// </summary>
-        public ClipView(MainPage player, string name, IsolatedStorageFileStream stream)
+        public ClipView(MainPage page, string name, IsolatedStorageFileStream stream)
         {
             ThumbnailsOnly = false;
             isselected = false;
@@ -73,13 +73,13 @@ namespace HD_Media_Upload_Manager.Controls
             DisplayOrder = 0;
             imagelist = new List<ImageView>();
             InitializeComponent();
-            Player = player;
+            Page = page;
             ClipViewName = name;
             this.isfCurrentVideo = stream;
 
             // On SharePoint Online a clip starts as thumbnails only, which mutes the
             // missing-properties warning.
-            if (player.isSharePointOnline == true)
+            if (page.isSharePointOnline == true)
                 ThumbnailsOnly = true;
 
             // Long names keep only their last 40 characters behind "...", so the extension stays
@@ -89,7 +89,7 @@ namespace HD_Media_Upload_Manager.Controls
             else
                 txtFileName.Text = ClipViewName.ToString();
 
-            txtFilePath.Text = Player.path + "\\" + ClipViewName.ToString();
+            txtFilePath.Text = Page.path + "\\" + ClipViewName.ToString();
             if (txtFilePath.Text.Length > 40)
                 txtFilePath.Text = "..." + txtFilePath.Text.Substring(txtFilePath.Text.Length - 40, 40);
            
@@ -101,7 +101,7 @@ namespace HD_Media_Upload_Manager.Controls
             // highlight.
             MouseEnter += (e, ar) => { if (isSelected == false) Mouseenter.Begin(); };
             MouseLeave += (e, ar) => { if (isSelected == false) Mouseleave.Begin(); };
-            MouseLeftButtonDown += (e, ar) => { Player.SetSelected(ClipViewName); };
+            MouseLeftButtonDown += (e, ar) => { Page.SetSelected(ClipViewName); };
             AssignImages();
         }
         private void btnDelete_Click(object sender, RoutedEventArgs e)
@@ -109,7 +109,7 @@ namespace HD_Media_Upload_Manager.Controls
             // The stream is closed before the main page deletes the file, since the open handle
             // would block deletion.
             this.isfCurrentVideo.Close();
-            Player.DeleteFile(this);
+            Page.DeleteFile(this);
          }
         private void btnProperties_Click(object sender, RoutedEventArgs e)
         {
@@ -213,15 +213,15 @@ namespace HD_Media_Upload_Manager.Controls
                     // The frame is scaled to 15% of the video window, e.g. 640x480 gives a 96x72
                     // thumbnail.
                     st.ScaleX = .15; st.ScaleY = .15; 
-                    wb = new WriteableBitmap(Player.player.VideoWindow, st);
+                    wb = new WriteableBitmap(Page.player.VideoWindow, st);
                     ms = new MemoryStream();
                     EncodeJpeg(this.wb, ms);
                     //2 - Encode in Jpeg and stream to a file
-                    Player.CreateIsolatedThumbNailImage(filenamewithoutextension + ".jpg", ms);
+                    Page.CreateIsolatedThumbNailImage(filenamewithoutextension + ".jpg", ms);
                     // The thumbnail shows the bitmap itself, not the reread JPEG.
                     img.imgThumbnail.Source = wb;
                     //store the timecode on the thumbnail
-                    img.SetToolTip(Player.player.TextTimeBalloon.Text);
+                    img.SetToolTip(Page.player.TextTimeBalloon.Text);
                 }
             }
             
@@ -234,7 +234,7 @@ namespace HD_Media_Upload_Manager.Controls
          #endregion
       public void SetMediaElement()
        {
-           Player.SetMediaElement(this);
+           Page.SetMediaElement(this);
        }
 
         /// <summary>
