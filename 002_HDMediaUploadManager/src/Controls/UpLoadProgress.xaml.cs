@@ -20,18 +20,18 @@ namespace HD_Media_Upload_Manager.Controls
         {
             // Every child of stackFiles is cast to FileUploadIndicator, so adding any other
             // element type makes these loops throw.
-            foreach (FileUploadIndicator obj in this.stackFiles.Children)
+            foreach (FileUploadIndicator indicator in this.stackFiles.Children)
             {
-                if (obj.FileName.Equals(name))
-                    obj.UpdateProgress(percent);
+                if (indicator.FileName.Equals(name))
+                    indicator.UpdateProgress(percent);
             }
         }
         public void SetIndicatorMessage(string name, string message)
         {
-            foreach (FileUploadIndicator obj in this.stackFiles.Children)
+            foreach (FileUploadIndicator indicator in this.stackFiles.Children)
             {
-                if (obj.FileName.Equals(name))
-                    obj.SetMessage(message);
+                if (indicator.FileName.Equals(name))
+                    indicator.SetMessage(message);
             }
         }
         /// <summary>
@@ -46,18 +46,18 @@ namespace HD_Media_Upload_Manager.Controls
         }
         public void TurnOnSpinner(string name)
         {
-            foreach (FileUploadIndicator obj in this.stackFiles.Children)
+            foreach (FileUploadIndicator indicator in this.stackFiles.Children)
             {
-                if (obj.FileName.Equals(name))
-                    obj.SpinBegin();
+                if (indicator.FileName.Equals(name))
+                    indicator.SpinBegin();
             }
         }
         public void TurnOffSpinner(string name)
         {
-            foreach (FileUploadIndicator obj in this.stackFiles.Children)
+            foreach (FileUploadIndicator indicator in this.stackFiles.Children)
             {
-                if (obj.FileName.Equals(name))
-                    obj.SpinStop();
+                if (indicator.FileName.Equals(name))
+                    indicator.SpinStop();
             }
         }
         /// <summary>
