@@ -31,9 +31,9 @@ namespace HD_Media_Upload_Manager.Controls
                 ProcessISOException(isoe, "Update Storage Dialog");
 
             }
-            catch (Exception er1)
+            catch (Exception ex)
             {
-                warning = new Warning( er1.Message);
+                warning = new Warning( ex.Message);
                 warning.Show();
                 
             }
