@@ -683,7 +683,7 @@ namespace HD_Media_Upload_Manager
                 {
                     // The position is reset because the caller may have just written the stream.
                     stream.Position = 0;
-                    using (IsolatedStorageFileStream stream2 = store.CreateFile(FileName))
+                    using (IsolatedStorageFileStream thumbStream = store.CreateFile(FileName))
                     {
                         while (true)
                         {
@@ -691,7 +691,7 @@ namespace HD_Media_Upload_Manager
                             int bytesRead = stream.Read(buffer, 0, buffer.Length);
                             if (bytesRead > 0)
                             {
-                                stream2.Write(buffer, 0, bytesRead);
+                                thumbStream.Write(buffer, 0, bytesRead);
                             }
                             else
                             {
@@ -1796,7 +1796,7 @@ namespace HD_Media_Upload_Manager
         private void GetLibraryFields()
         {
             bool Found = false;
-            bool Caton = false;
+            bool CatDescFound = false;
             string fieldDefXml = string.Empty;
 
             try
@@ -1811,9 +1811,9 @@ namespace HD_Media_Upload_Manager
                 foreach (Field field in BaseAssetFields)
                 {
                     if (field.StaticName == "CatDesc")
-                        Caton = true;
+                        CatDescFound = true;
                 }
-                if ((!Found) || (!Caton))
+                if ((!Found) || (!CatDescFound))
                 {
                         if (!Found)
                         {
@@ -1822,7 +1822,7 @@ namespace HD_Media_Upload_Manager
                             fieldDefXml = "<Field  Name=\"DisplayOrder\" StaticName=\"DisplayOrder\" Type=\"Text\" DisplayName=\"Display Order\" Group=\"Digital Asset Content Types\" DisplaceOnUpgrade=\"TRUE\" />";
                             BaseAssetList.Fields.AddFieldAsXml(fieldDefXml, true, AddFieldOptions.AddToAllContentTypes);
                         }
-                        if (!Caton)
+                        if (!CatDescFound)
                         {
 
                             fieldDefXml = "<Field  Name=\"CatDesc\" StaticName=\"CatDesc\" Type=\"Text\" DisplayName=\"CatDesc\" Group=\"Digital Asset Content Types\" DisplaceOnUpgrade=\"TRUE\" />";
